@@ -1,0 +1,8 @@
+namespace YesSql;
+
+/// <summary>
+/// Statistics assigned to an IInstrumentedCommand.
+/// </summary>
+public class YesSqlStatistics
+{
+}
