@@ -32,7 +32,7 @@ internal sealed class PrefixedParameters : SqlMapper.IDynamicParameters
     void SqlMapper.IDynamicParameters.AddParameters(IDbCommand command, SqlMapper.Identity identity)
     {
         // Let Dapper bind normally.
-        ((SqlMapper.IDynamicParameters)new Dapper.DynamicParameters(_template ?? _parameters!))
+        ((SqlMapper.IDynamicParameters)new DynamicParameters(_template ?? _parameters!))
             .AddParameters(command, identity);
 
         var commandText = command.CommandText;
